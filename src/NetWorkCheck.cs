@@ -1,0 +1,28 @@
+using UnityEngine;
+using System.Collections;
+using com.ootii.Messages;
+
+public class NetWorkCheck : MonoBehaviour {
+
+    IEnumerator checkInternetConnection() {
+        WWW www = new WWW("http://google.com");
+        yield return www;
+        if (www.error != null)
+        {
+            print("no net");
+            MessageDispatcher.SendMessage(this, "OnNetWorkCheck", false, 0);
+        }
+        else
+        {
+            print("yes net");
+            MessageDispatcher.SendMessage(this, "OnNetWorkCheck", true, 0);
+        }
+       
+    }
+
+
+    void Start()
+    {
+        StartCoroutine(checkInternetConnection());
+    }
+}
