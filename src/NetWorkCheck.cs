@@ -4,8 +4,10 @@ using com.ootii.Messages;
 
 public class NetWorkCheck : MonoBehaviour {
 
+    public string url = "http://google.com";
+
     IEnumerator checkInternetConnection() {
-        WWW www = new WWW("http://google.com");
+        WWW www = new WWW(url);
         yield return www;
         if (www.error != null)
         {

@@ -1,0 +1,3 @@
+//Ad networks that AdManager lists
+public interface AdSDKInterface {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MusicManager : MonoBehaviour {
+
+	//Music on
+	public bool musicStatus;
+}
