@@ -272,6 +272,7 @@ public class SuperAwesomeScript : MonoBehaviour
                 case SAEvent.adFailedToShow:
                     Debug.Log("adFailedToShow for " + placementIdInterstitial);
                     canShowAds = false;
+                    if (AdsClosed != null) AdsClosed();
 					SAInterstitialAd.load(placementIdInterstitial);
                     break;
                 case SAEvent.adClicked:

@@ -94,6 +94,8 @@ namespace UnityEngine.Purchasing
     {
         static bool paid;
 
+        static UnityPurchasing() { EngineHost.cleared += () => paid = false; }
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store { listener = listener, products = builder.products };

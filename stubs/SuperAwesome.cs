@@ -1,6 +1,6 @@
 // Stand-in for SuperAwesome's publisher SDK (tv.superawesome.sdk.publisher), an ad service that is not
-// rebuilt here. Callbacks come on a later frame: load gives adLoaded (adFailedToLoad where a test set
-// failLoads), play gives adShown then adClosed, or adFailedToShow when nothing was loaded.
+// rebuilt here. Callbacks come on a later frame: load gives adLoaded (adFailedToLoad a second later where
+// a test set failLoads), play gives adShown then adClosed, or adFailedToShow when nothing was loaded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,7 +26,8 @@ namespace tv.superawesome.sdk.publisher
 
         public bool Has(int id) => loaded.Contains(id);
 
-        public void Load(int id, bool fail) => EngineHost.Later(0, () =>
+        // a failed load answers a second later, as a request that timed out
+        public void Load(int id, bool fail) => EngineHost.Later(fail ? 1 : 0, () =>
         {
             if (!fail) loaded.Add(id);
             callback?.Invoke(id, fail ? SAEvent.adFailedToLoad : SAEvent.adLoaded);
