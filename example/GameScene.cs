@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -128,7 +129,8 @@ public class GameScene {
 		sticker = stickerObject.AddComponent<DragScript>();
 		sticker.spriteNumber = 4;
 
-		foreach (GameObject obj in objects) {
+		// The loader wakes the scripts once every object stands in the scene
+		foreach (GameObject obj in objects.OrderBy(obj => obj.GetComponent<MonoBehaviour>() != null)) {
 			obj.SetActive(true);
 		}
 	}
