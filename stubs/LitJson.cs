@@ -13,7 +13,7 @@ namespace LitJson
 
         public JsonData this[string prop_name] => new JsonData(element.GetProperty(prop_name));
 
-        public int Count => element.ValueKind == JsonValueKind.Array ? element.GetArrayLength() : element.EnumerateObject().Count();
+        public int Count => element.EnumerateObject().Count();
 
         // A string's text, a number as written, a boolean as True or False
         public override string ToString() => element.ValueKind switch

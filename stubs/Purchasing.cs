@@ -10,17 +10,15 @@ using UnityEngine;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { NonConsumable }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
     public enum InitializationFailureReason { PurchasingUnavailable }
     public enum PurchaseFailureReason { PaymentDeclined }
 
     public static class AppleAppStore { public const string Name = "AppleAppStore"; }
     public static class GooglePlay { public const string Name = "GooglePlay"; }
 
-    public interface IPurchasingModule { }
-    public interface IStoreExtension { }
     public interface IGooglePlayConfiguration { void SetPublicKey(string key); }
-    public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
+    public interface IAppleExtensions { void RestoreTransactions(Action<bool> callback); }
 
     public interface IStoreController
     {
@@ -30,7 +28,7 @@ namespace UnityEngine.Purchasing
 
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
+        T GetExtension<T>();
     }
 
     public interface IStoreListener
@@ -41,16 +39,15 @@ namespace UnityEngine.Purchasing
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
     }
 
-    public class StandardPurchasingModule : IPurchasingModule
+    public class StandardPurchasingModule
     {
         public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
     }
 
     public class IDs : IEnumerable
     {
-        readonly List<string> storeIds = new List<string>();
-        public void Add(string id, string store) => storeIds.Add(store + ":" + id);
-        public IEnumerator GetEnumerator() => storeIds.GetEnumerator();
+        public void Add(string id, string store) { }
+        public IEnumerator GetEnumerator() { yield break; }
     }
 
     public class ProductDefinition
@@ -79,7 +76,7 @@ namespace UnityEngine.Purchasing
     {
         internal readonly ProductCollection products = new ProductCollection();
 
-        public static ConfigurationBuilder Instance(IPurchasingModule first) => new ConfigurationBuilder();
+        public static ConfigurationBuilder Instance(StandardPurchasingModule first) => new ConfigurationBuilder();
         public T Configure<T>() => (T)(object)this;
         public void SetPublicKey(string key) { }
 
@@ -118,7 +115,7 @@ namespace UnityEngine.Purchasing
         public IStoreListener listener;
         public ProductCollection products { get; set; }
 
-        public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
+        public T GetExtension<T>() => (T)(object)this;
 
         public void InitiatePurchase(Product product) => EngineHost.Later(0, () =>
         {
