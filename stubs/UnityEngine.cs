@@ -96,7 +96,7 @@ namespace UnityEngine
         internal void Sleep()
         {
             Call("OnDisable");
-            EngineHost.routines.ForEach(r => r.stopped |= r.owner == this);
+            (this as MonoBehaviour)?.StopAllCoroutines();
         }
 
         // Unity calls these methods by name, private ones too
