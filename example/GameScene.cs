@@ -71,6 +71,7 @@ public class GameScene {
 		parentLock.oldestYear = 1900;
 		parentLock.validYear = 2008;
 		parentLock.AndroidParentGate = true;
+		parentLock.IOSParentGate = true;
 
 		buttons = Add("ButtonsRemove").AddComponent<ButtonsRemove>();
 		buttons.RemoveAdsBtn = Add("RemoveAdsButton");

@@ -597,7 +597,7 @@ public class AdManager : MonoBehaviour {
 
                 Debug.Log("Going SA Ads Video");
 
-                if (gameObject.GetComponent<SuperAwesomeScript>().canShowAds)
+                if (gameObject.GetComponent<SuperAwesomeScript>().canShowVideo)
                 {
                     valueToReturn = true;
                     isAdsReady = false;

@@ -74,6 +74,7 @@ public class CanvasCrossPromo: MonoBehaviour
 		}
 	}
 	string saveImage=string.Empty;
+	int restarts;
 	IEnumerator OnStart()
     {
 		if(File.Exists(saveImage+"crosspromo.json")){
@@ -279,8 +280,10 @@ public class CanvasCrossPromo: MonoBehaviour
                 {
 					if (!string.IsNullOrEmpty (www11.error)) {
 						Debug.Log (www11.error + " " + AppID + " " + getItem (AppID, "image" + numUI + "DownloadURL").ToString ());
-						StopAllCoroutines ();
-						StartCoroutine (OnStart ());
+						if (restarts++ < 3) {
+							StopAllCoroutines ();
+							StartCoroutine (OnStart ());
+						}
 					} else {
 						UIObj [num] = www11.texture;
 						if (cacheable) {

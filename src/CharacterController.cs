@@ -4,7 +4,7 @@ using com.ootii.Messages;
 public class CharacterController : MonoBehaviour {
 
 	// Use this for initialization
-	void Awake () {
+	void OnEnable () {
 		MessageDispatcher.AddListener("OnCorrect",OnCorrect,true);
 		MessageDispatcher.AddListener("OnWrong",OnWrong,true);
 	}

@@ -74,7 +74,7 @@ public class ParentLock : MonoBehaviour {
 	void OnShowParentGate(IMessage rMessage){
 		textInput.text = string.Empty;
 		goingTo = (string)rMessage.Data;
-		if(AndroidParentGate==false){
+		if((Application.platform == RuntimePlatform.IPhonePlayer ? IOSParentGate : AndroidParentGate)==false){
 			parentGateApproved();
 			return;
 		}else{

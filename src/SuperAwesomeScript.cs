@@ -21,6 +21,7 @@ public class SuperAwesomeScript : MonoBehaviour
 	//Remove AD when bought
 	bool IAPIsBought = false;
     public bool canShowAds = false;
+    public bool canShowVideo = false;
     public bool TestMode = true;
 
 	#region "Super Awesome Subscription"
@@ -150,8 +151,8 @@ public class SuperAwesomeScript : MonoBehaviour
     //Show SA video
     void OnShowSuperAVideo()
     {
-        //Show Video If canShowAds is true
-        if (canShowAds)
+        //Show Video If canShowVideo is true
+        if (canShowVideo)
         {
 			//Prevent multiple music in one scene
 			if (GameObject.Find ("MusicManager").GetComponent<MusicManager> ().musicStatus) {
@@ -162,7 +163,7 @@ public class SuperAwesomeScript : MonoBehaviour
 
 
             SAVideoAd.play(placementIdVideo);
-            canShowAds = false;
+            canShowVideo = false;
 			MessageDispatcher.SendMessage (this, "SUPERAWESOMEVIDEOSHOWN", 1, 0);
         }
         else
@@ -186,11 +187,11 @@ public class SuperAwesomeScript : MonoBehaviour
             {
                 case SAEvent.adLoaded:
                     Debug.Log("Ad loaded for " + placementIdVideo);
-                    canShowAds = true;
+                    canShowVideo = true;
                     break;
                 case SAEvent.adFailedToLoad:
 					Debug.Log("adFailedToLoad for " + placementIdVideo);
-                    canShowAds = false;
+                    canShowVideo = false;
 					SAVideoAd.load(placementIdVideo);
                     break;
                 case SAEvent.adShown:
@@ -199,7 +200,7 @@ public class SuperAwesomeScript : MonoBehaviour
                     break;
                 case SAEvent.adFailedToShow:
 					Debug.Log("adFailedToShow for " + placementIdVideo);
-                    canShowAds = false;
+                    canShowVideo = false;
                     if (AdsClosed != null)
                     {
                         AdsClosed();
@@ -210,7 +211,7 @@ public class SuperAwesomeScript : MonoBehaviour
                     break;
                 case SAEvent.adClosed:
 					Debug.Log("adClicked for " + placementIdVideo);
-                    canShowAds = false;
+                    canShowVideo = false;
                     if (AdsClosed != null)
                     {
                         AdsClosed();

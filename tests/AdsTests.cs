@@ -128,7 +128,7 @@ public class AdsTests : SceneTest
         WriteAds(100, 0, 0);
         BannerView.failLoads = InterstitialAd.failLoads = true;
         Build();
-        Run(() => Logged("SuperAwesome banner shown") && scene.superAwesome.canShowAds && Logged("yes net"));
+        Run(() => Logged("SuperAwesome banner shown") && scene.superAwesome.canShowVideo && Logged("yes net"));
         scene.adManager.chooseNetwork();
         Assert.True(Logged("No Ad Loaded") && Logged("SuperAwesome video shown"));
     }
@@ -138,7 +138,7 @@ public class AdsTests : SceneTest
     {
         WriteAds(0, 0, 100, saBanner: true);
         Build();
-        Run(() => Logged("SuperAwesome banner shown") && scene.superAwesome.canShowAds && Logged("yes net"));
+        Run(() => Logged("SuperAwesome banner shown") && scene.superAwesome.canShowVideo && Logged("yes net"));
         Send("QUESTIONOVER", 3f);
         Send("GameDecider", 1);
         Assert.True(Logged("SuperAwesome video shown"));
@@ -154,8 +154,10 @@ public class AdsTests : SceneTest
         SAVideoAd.failLoads = true;
         Build();
         Run(() => scene.superAwesome.canShowAds && Logged("yes net"));
+        // a video asked for while only the interstitial is loaded: the interstitial plays instead
         scene.adManager.chooseNetwork();
-        Run(() => Logged("SuperAwesome video failed to show") && Logged("Ads Closed"));
+        Run(() => Logged("SuperAwesome interstitial shown") && Logged("Ads Closed"));
+        Assert.False(Logged("SuperAwesome video failed to show"));
         Run(() => EngineHost.log.Count(line => line == "adFailedToLoad for 0") > 2);
 
         EngineHost.Clear();
@@ -163,7 +165,15 @@ public class AdsTests : SceneTest
         SAVideoAd.failLoads = false;
         SAInterstitialAd.failLoads = true;
         Build();
-        Run(() => scene.superAwesome.canShowAds && Logged("yes net"));
+        Run(() => scene.superAwesome.canShowVideo && Logged("yes net"));
+        // the interstitial is not loaded: nothing plays and the loaded video stays ready
+        scene.adManager.chooseNetwork();
+        Settle(0.5f);
+        Assert.False(Logged("interstitial failed to show"));
+        Assert.True(scene.superAwesome.canShowVideo);
+
+        // an interstitial said to be loaded that fails to show tells AdManager
+        scene.superAwesome.canShowAds = true;
         scene.adManager.chooseNetwork();
         Run(() => Logged("SuperAwesome interstitial failed to show") && Logged("Ads Closed"));
     }

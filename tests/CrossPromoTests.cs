@@ -84,5 +84,13 @@ public class CrossPromoTests : SceneTest
         Assert.False(scene.crossPromo.IsReady);
         File.Move(image + ".later", image);
         Run(() => scene.crossPromo.IsReady && Active("CrossPromoButton"));
+
+        // an image that stays missing starts the fetch over three times, then no more
+        EngineHost.Clear();
+        File.Delete(image);
+        File.Delete(Path.Combine(Application.persistentDataPath, "kidslearning_name7_v5.png"));
+        Build();
+        Settle();
+        Assert.Equal(4, EngineHost.log.Count(line => line.Contains("7.png")));
     }
 }

@@ -85,6 +85,12 @@ public class GameTests : SceneTest
         Assert.Equal("Animator Character plays Yes", LastLog("Animator"));
         Send("OnWrong", 0);
         Assert.Equal("Animator Character plays No", LastLog("Animator"));
+
+        // the character hidden and shown again still reacts
+        scene.character.gameObject.SetActive(false);
+        scene.character.gameObject.SetActive(true);
+        Send("OnCorrect", 0);
+        Assert.Equal("Animator Character plays Yes", LastLog("Animator"));
     }
 
     [Fact]

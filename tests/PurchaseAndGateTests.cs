@@ -114,6 +114,12 @@ public class PurchaseAndGateTests : SceneTest
         Send("PARENTGATE", "FPSITE");
         Assert.False(Active("ParentGatePopup"));
         Assert.Equal(new object[] { "fpsite" }, heard);
+
+        // on iOS the iOS gate holds
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Send("PARENTGATE", "FPSITE");
+        Assert.True(Active("ParentGatePopup"));
+        Assert.Single(heard);
     }
 
     [Fact]
