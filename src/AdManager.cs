@@ -26,7 +26,7 @@ public class AdManager : MonoBehaviour {
 	public static AdManager instance {
 		get {
 			if (_instance == null) {
-				_instance = (AdManager)FindObjectOfType<AdManager> ();
+				_instance = FindObjectOfType<AdManager> ();
                 
 				DontDestroyOnLoad(_instance);
 			}

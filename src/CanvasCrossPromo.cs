@@ -312,7 +312,7 @@ public class CanvasCrossPromo: MonoBehaviour
     {
         for (int i = 0; i < itemData[name].Count; i++)
         {
-			return (JsonData)itemData[name][type].ToString();
+			return itemData[name][type].ToString();
         }
         return null;
     }
