@@ -268,26 +268,26 @@ public class CanvasCrossPromo: MonoBehaviour
 		bool cacheable = IsInSaveFolder(imagePath);
             if (cacheable && File.Exists(imagePath)){
                 byte[] downloadedData = File.ReadAllBytes(imagePath);
-                Texture2D tex3 = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-                tex3.LoadImage(downloadedData);
-                UIObj[num] = tex3;
+                Texture2D tex = new Texture2D(4, 4, TextureFormat.RGBA32, false);
+                tex.LoadImage(downloadedData);
+                UIObj[num] = tex;
 				}
             else
             {
-				WWW www11 = new WWW(getItem(AppID, "image"+numUI+"DownloadURL").ToString());
-                yield return www11;
-                if (www11.progress == 1)
+				WWW www = new WWW(getItem(AppID, "image"+numUI+"DownloadURL").ToString());
+                yield return www;
+                if (www.progress == 1)
                 {
-					if (!string.IsNullOrEmpty (www11.error)) {
-						Debug.Log (www11.error + " " + AppID + " " + getItem (AppID, "image" + numUI + "DownloadURL").ToString ());
+					if (!string.IsNullOrEmpty (www.error)) {
+						Debug.Log (www.error + " " + AppID + " " + getItem (AppID, "image" + numUI + "DownloadURL").ToString ());
 						if (restarts++ < 3) {
 							StopAllCoroutines ();
 							StartCoroutine (OnStart ());
 						}
 					} else {
-						UIObj [num] = www11.texture;
+						UIObj [num] = www.texture;
 						if (cacheable) {
-							byte[] bytes = www11.texture.EncodeToPNG ();
+							byte[] bytes = www.texture.EncodeToPNG ();
 							File.WriteAllBytes (imagePath, bytes);
 						}
 					}
@@ -466,9 +466,7 @@ public class CanvasCrossPromo: MonoBehaviour
 	}
 
 	public void pressBtnLink(int num){
-		string linkstring = string.Empty;
-		linkstring=getItem(AppID, "image"+num+"LinkURLGplay").ToString();
-		linktogo=linkstring;
+		linktogo=getItem(AppID, "image"+num+"LinkURLGplay").ToString();
 		MessageDispatcher.SendMessage(this, "PARENTGATE", "CROSSPROMO", 0f);
 	}
 
